@@ -1,0 +1,7 @@
+namespace CEActClassification.Settings;
+
+public enum MatchLogic
+{
+    CONDITION,
+    RESULT
+}
