@@ -11,7 +11,6 @@ using CECommon.Structures;
 using System.Linq;
 using System.Threading;
 using CECommon;
-using CECommon.Helper;
 
 namespace CEActClassification;
 

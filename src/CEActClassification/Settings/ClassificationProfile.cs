@@ -5,11 +5,8 @@ using System.Linq;
 using System.Threading;
 using System.Xml.Serialization;
 using CECommon;
-using CECommon.Helper;
 using CECommon.Interfaces;
-using CECommon.Scripting;
 using CECommon.Settings;
-using CECommon.SQLStuff;
 
 namespace CEActClassification.Settings
 {
@@ -36,7 +33,7 @@ namespace CEActClassification.Settings
             {
                 try
                 {
-                    name = rule.Formatter.FormatValue(name, null, null, ct, SrcApplications.Classification);
+                    name = rule.Formatter.FormatValue(name, null, null, ct, SrcApplications.CLASSIFICATION);
                 }
                 catch (Exception)
                 {
@@ -58,7 +55,7 @@ namespace CEActClassification.Settings
                         process.ProcessId,
                         progress,
                         ct,
-                        SrcApplications.Classification,
+                        SrcApplications.CLASSIFICATION,
                         process).IsValidAny,
                     null);
             }

@@ -4,7 +4,6 @@ using CECommon.Settings;
 using CECommon.Structures;
 using CEActExtraction.Settings;
 using CEActValidation.Settings;
-using CEActClassification.Classification;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -10,7 +10,6 @@ using CECommon.Interfaces;
 using CECommon.Settings;
 using CECommon;
 using CEScripting;
-using CECommon.Extensions;
 using System.Diagnostics.CodeAnalysis;
 using CEActValidation.Settings;
 using CEActExtraction.Settings.ExtractionTypes;

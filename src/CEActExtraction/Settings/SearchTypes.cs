@@ -1,0 +1,13 @@
+namespace CEActExtraction.Settings
+{
+    public enum SearchTypes
+    {
+        SelectionList,
+        SelectionListModel
+    }
+
+    public enum FieldTypes
+    {
+        String
+    }
+}

@@ -1,0 +1,6 @@
+namespace CECommon.Interfaces
+{
+    public interface IFieldPopulator
+    {
+    }
+}

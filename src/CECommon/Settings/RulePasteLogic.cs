@@ -1,0 +1,14 @@
+namespace CECommon.Settings
+{
+    public enum RulePasteLogic
+    {
+        New,
+        Copy,
+        Overwrite
+    }
+
+    [Serializable]
+    public class ConfigMigration
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace CECommon.Structures
+{
+    public enum OriginTypes
+    {
+        FileImport,
+        Scan,
+        Email
+    }
+}
