@@ -12,6 +12,7 @@ namespace ClassificationTests
     internal static class Build
     {
         public static readonly string Folder = Directory.CreateTempSubdirectory("ceclass").FullName;
+        public static readonly DocumentType A = new DocumentType("A"), B = new DocumentType("B"), C = new DocumentType("C");
 
         public static ClassificationPattern Condition<T>(ClassificationTypes type, Action<T> set, params ClassificationPattern[] children)
             where T : ActivityProcessType
@@ -60,6 +61,14 @@ namespace ClassificationTests
             var progress = new ConsoleProgress();
             new Classifier(progress, process.ProcessId, CancellationToken.None).Execute(process, settings, null);
             return progress;
+        }
+
+        public static List<string> Classify(FileDocumentProcess process, params ClassificationPattern[] patterns)
+        {
+            var settings = Settings(patterns);
+            settings.DocumentTypes.AddRange(new[] { A, B, C });
+            Run(settings, process);
+            return process.CurrentExportDocuments.Select(p => string.Join("|", p.DocumentTypes.Select(q => q.Name))).ToList();
         }
 
         public static string Xml(ClassificationSettings settings)

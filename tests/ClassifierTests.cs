@@ -8,16 +8,6 @@ namespace ClassificationTests
 {
     public class ClassifierTests
     {
-        private static readonly DocumentType A = new DocumentType("A"), B = new DocumentType("B"), C = new DocumentType("C");
-
-        private static List<string> Classify(FileDocumentProcess process, params ClassificationPattern[] patterns)
-        {
-            var settings = Settings(patterns);
-            settings.DocumentTypes.AddRange(new[] { A, B, C });
-            Run(settings, process);
-            return process.CurrentExportDocuments.Select(p => string.Join("|", p.DocumentTypes.Select(q => q.Name))).ToList();
-        }
-
         private static ClassificationPattern FileName(string pattern, params ClassificationPattern[] children)
         {
             return Condition<ClassificationTypeFileName>(ClassificationTypes.OriginalFileName, p => p.Pattern = pattern, children);
