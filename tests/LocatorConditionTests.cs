@@ -40,7 +40,7 @@ namespace ClassificationTests
 
             Assert.Equal(new[] { "B", "" }, Classify(Process("B B B A", "B B A"), Classifier(locator, p => p.MinConfidence = 70, Result(null))));
             Assert.Equal(new[] { "C" }, Classify(Process("B B B A"), Classifier(locator, p => p.Formatter = formatter, Result(null))));
-            Assert.Equal(new[] { "B", "" }, Classify(Process("A A B", "B"), Classifier(locator, p => p.ValidationRule = rule, Result(B))));
+            Assert.Equal(new[] { "B", "", "" }, Classify(Process("A A A B", "A A B", "B"), Classifier(locator, p => { p.ValidationRule = rule; p.MinConfidence = 70; }, Result(B))));
             Assert.Equal(new[] { "" }, Classify(Process("B"), Condition<ClassificationTypeClassifier>(ClassificationTypes.Classifier, p => p.LocatorId = Guid.NewGuid(), Result(null))));
         }
 
@@ -49,6 +49,9 @@ namespace ClassificationTests
         {
             var locator = Registered(new OnnxClassifierLocator { Labels = { "A", "B" } });
             Assert.Equal(new[] { "A", "", "" }, Classify(Process("A A B", "A B", "nothing"), Classifier(locator, p => p.MinConfidence = 60, Result(null))));
+            var rule = new RegexValidationRule { Pattern = "^A$" };
+            ValidationRulesCollection.AddItemGlobal(rule, false);
+            Assert.Equal(new[] { "B", "" }, Classify(Process("A A A B", "A A B"), Classifier(locator, p => { p.ValidationRule = rule; p.MinConfidence = 70; }, Result(B))));
         }
 
         [Fact]

@@ -64,6 +64,11 @@ namespace ClassificationTests
             Assert.Equal(75.5, ((ClassificationTypeClassifier)loaded.Patterns[2].ClassificationTypeObject).MinConfidence);
             Assert.True(((ClassificationTypeResult)loaded.Patterns[0].Patterns[0].ClassificationTypeObject).IsOptionalResult);
             Assert.Equal(invoice.Id, loaded.DocumentTypes[0].DocumentTypes[0].ParentId);
+
+            var switched = Condition<ClassificationTypeIndex>(ClassificationTypes.IndexInParent, p => { });
+            switched.MatchLogic = MatchLogic.RESULT;
+            ((ClassificationTypeResult)switched.ClassificationTypeObject).DocumentTypeId = credit.Id;
+            Assert.Equal(credit.Id, ((ClassificationTypeResult)Load(Xml(Settings(switched))).Patterns[0].ClassificationTypeObject).DocumentTypeId);
         }
 
         [Fact]

@@ -41,6 +41,11 @@ namespace CEActClassification.Settings
                 }
             }
 
+            if (result.ConfidencePercent < rule.MinConfidence)
+            {
+                return (false, null);
+            }
+
             if (rule.ValidationRule != null)
             {
                 var extractionResult = new CEActExtraction.Settings.ExtractionResult
@@ -58,11 +63,6 @@ namespace CEActClassification.Settings
                         SrcApplications.CLASSIFICATION,
                         process).IsValidAny,
                     null);
-            }
-
-            if (result.ConfidencePercent < rule.MinConfidence)
-            {
-                return (false, null);
             }
 
             var matchingType = types.FirstOrDefault(t =>

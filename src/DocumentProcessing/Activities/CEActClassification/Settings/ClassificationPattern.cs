@@ -214,7 +214,10 @@ namespace CEActClassification.Settings
         {
             Id = SettingsLoader.LoadGuid(xnMain, "Id", optional);
             MatchLogic = (MatchLogic)SettingsLoader.LoadInteger(xnMain, "MatchLogic", optional);
-            ClassificationType = (ClassificationTypes)SettingsLoader.LoadInteger(xnMain, "ClassificationType", optional);
+            if (MatchLogic != MatchLogic.RESULT)
+            {
+                ClassificationType = (ClassificationTypes)SettingsLoader.LoadInteger(xnMain, "ClassificationType", optional);
+            }
             ClassificationTypeObject.LoadFromXml(xnMain.SelectSingleNode("ActivityProcessType"), optional);
 
             foreach (XmlNode xnPattern in xnMain.SelectNodes("Patterns/ClassificationPattern"))
@@ -537,17 +540,18 @@ namespace CEActClassification.Settings
                         }
                     }
 
+                    // Compare against the configured min confidence.
+                    var prior = classRes.Confidence;
+                    double confidence = prior > 1 ? prior : prior * 100;
+
                     if (classTypeClassifier.ValidationRule != null)
                     {
                         var extractionRes = new CEActExtraction.Settings.ExtractionResult() { Value = resultType };
                         bool res = classTypeClassifier.ValidationRule.Execute(doc, extractionRes, docProcess.ProcessId, progress, ct,
                             SrcApplications.CLASSIFICATION, docProcess, null).IsValidAny;
-                        return (res, null);
+                        return (res && confidence >= classTypeClassifier.MinConfidence, null);
                     }
 
-                    // Compare against the configured min confidence.
-                    var prior = classRes.Confidence;
-                    double confidence = prior > 1 ? prior : prior * 100;
                     if (confidence >= classTypeClassifier.MinConfidence)
                     {
                         var docType = docTypesAll.FirstOrDefault(type => type.Name.Equals(resultType, StringComparison.OrdinalIgnoreCase));
