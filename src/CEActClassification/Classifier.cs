@@ -67,21 +67,20 @@ public class Classifier : IActivity, IDisposable
                             }
                         }
                     }
-                    var allTypes2 = settings.DocumentTypesAll;
                     if (doctypes.Any())
                     {
                         if (settings.AllowMultipleMatches)
                         {
                             doc.DocumentTypes.RemoveAll(p => p.Name.Equals("Unclassified"));
                             doc.DocumentTypes.AddRange(doctypes.Select(p =>
-                                allTypes2.First(q => q.Id == p.DocumentTypeId)));
+                                allTypes.First(q => q.Id == p.DocumentTypeId)));
                             fileFound = true;
                         }
                         else
                         {
                             doc.DocumentTypes.Clear();
                             doc.DocumentTypes.AddRange(doctypes.Select(p =>
-                                allTypes2.First(q => q.Id == p.DocumentTypeId)));
+                                allTypes.First(q => q.Id == p.DocumentTypeId)));
                             fileFound = true;
                             break;
                         }
@@ -130,7 +129,7 @@ public class Classifier : IActivity, IDisposable
 
         #region Extraction
 
-        var doc2 = 1;
+        var documentNumber = 1;
         foreach (var curdoc in docs)
         {
             foreach (var doctype in curdoc.DocumentTypes)
@@ -140,21 +139,21 @@ public class Classifier : IActivity, IDisposable
                 es.ExtractionFields.AddRange(fields.Select(p => p.ExtractionField));
                 var ext = new CEActExtraction.Extractor(progress, processId, ct);
                 ext.IgnoreScripts = true;
-                ext.ExecuteClassExtraction(curdoc, docProcess, es, pop,doc2++);
+                ext.ExecuteClassExtraction(curdoc, docProcess, es, pop,documentNumber++);
                 
                 //Validate
 
                 var vset = new ValidationSettings();
                 vset.InvalidValidationAction = InvalidValidationActions.AddInvalidToDocument;
-                foreach (var aspFld in fields)
+                foreach (var field in fields)
                 {
-                    if (aspFld.ValidationField != null)
+                    if (field.ValidationField != null)
                     {
-                        vset.DocumentValFields.Add(aspFld.ValidationField as ValidationField);
+                        vset.DocumentValFields.Add(field.ValidationField);
                     }
                 }
-                var extR = new Validator(progress, processId, ct);
-                extR.ValidateFields(vset, curdoc.ExtractionResults, curdoc, vset.DocumentValFields, false, docProcess);
+                var validator = new Validator(progress, processId, ct);
+                validator.ValidateFields(vset, curdoc.ExtractionResults, curdoc, vset.DocumentValFields, false, docProcess);
             }
         }
         #endregion
@@ -176,7 +175,7 @@ public class Classifier : IActivity, IDisposable
         }
 
         var hasSelectionListRulesForType = typesInHierarchy.Any(type =>
-            type.Name.StartsWith("__SELECTIONLIST_ROOT__.",
+            type.Name.StartsWith(Settings.SelectionListDocumentTypeSynchronizer.RootPrefix,
                 StringComparison.OrdinalIgnoreCase));
 
         if (!hasSelectionListRulesForType)
