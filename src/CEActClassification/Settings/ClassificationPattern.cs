@@ -57,7 +57,7 @@ namespace CEActClassification.Settings
             }
             set
             {
-                ClassificationType = (ClassificationTypes)Enum.Parse(typeof(ClassificationTypes), value);
+                ClassificationType = Enum.Parse<ClassificationTypes>(value);
             }
         }
 
@@ -341,7 +341,7 @@ namespace CEActClassification.Settings
                                 {
                                     try
                                     {
-                                        extractionRes = (extraction as CEActExtraction.Settings.ExtractionResult).Clone();
+                                        extractionRes = extraction.Clone();
                                         // must apply the formatter on a clone so the results are never stored from the formatter
                                         classTypeField.Formatter.Execute(doc, extractionRes, docProcess.ProcessId, progress, ct, SrcApplications.CLASSIFICATION);
                                     }
@@ -447,29 +447,21 @@ namespace CEActClassification.Settings
                     scriptBase.Batch = new CEScriptObjects.SCProcess();
                     scriptBase.Batch.Initialize(docProcess);
 
-                    List<string> result = null;
-                    try
-                    {
-                        result = scriptBase.Classify(new CEScriptObjects.SCDocument(doc), docTypesAll.Select(p => p.Name).ToList());
-                    }
-                    catch (Exception)
-                    {
-                        throw;
-                    }
+                    List<string> result = scriptBase.Classify(new CEScriptObjects.SCDocument(doc), docTypesAll.Select(p => p.Name).ToList());
 
                     if (result != null && result.Any())
                     {
                         var listDocTypes = new List<DocumentType>();
-                        foreach (var res2 in result)
+                        foreach (var typeName in result)
                         {
-                            var docType = docTypesAll.FirstOrDefault(p => p.Name.Equals(res2, StringComparison.Ordinal));
+                            var docType = docTypesAll.FirstOrDefault(p => p.Name.Equals(typeName, StringComparison.Ordinal));
                             if (docType != null)
                             {
                                 listDocTypes.Add(docType);
                             }
                             else
                             {
-                                throw new Exception("Returned script documentType " + res2 + " does not exist");
+                                throw new Exception("Returned script documentType " + typeName + " does not exist");
                             }
                         }
                         return (true, listDocTypes);
@@ -479,27 +471,27 @@ namespace CEActClassification.Settings
 
                 case ClassificationTypes.Classifier:
                     var classTypeClassifier = ClassificationTypeObject as ClassificationTypeClassifier;
-                    var locator2 = classTypeClassifier.Locator as IClassificationLocator;
-                    if (locator2 == null)
+                    var classifierLocator = classTypeClassifier.Locator as IClassificationLocator;
+                    if (classifierLocator == null)
                     {
                         return (false, null);
                     }
 
                     IClassLocatorResult classRes;
 
-                    if (locator2 is OnnxClassifierLocator onnxLocator)
+                    if (classifierLocator is OnnxClassifierLocator onnxLocator)
                     {
                         classRes = onnxLocator.ExecuteClassification(doc, docProcess.ProcessId, progress, ct, docProcess);
                     }
                     else
                     {
-                        locator2.Execute(null, new List<WorkflowDocument>() { doc }, docProcess.ProcessId, progress, ct, false, ".*", docProcess, false);
-                        classRes = locator2.Results.FirstOrDefault();
+                        classifierLocator.Execute(null, new List<WorkflowDocument>() { doc }, docProcess.ProcessId, progress, ct, false, ".*", docProcess, false);
+                        classRes = classifierLocator.Results.FirstOrDefault();
                     }
 
                     if (classRes == null)
                     {
-                        progress?.Report(new ProgressMessage($"Classifier locator '{locator2.Name}' returned no classification result for document '{Path.GetFileName(doc.StoredFullName)}'.", docProcess.ProcessId, ProgressTypes.Warning));
+                        progress?.Report(new ProgressMessage($"Classifier locator '{classifierLocator.Name}' returned no classification result for document '{Path.GetFileName(doc.StoredFullName)}'.", docProcess.ProcessId, ProgressTypes.Warning));
                         return (false, null);
                     }
 
@@ -512,8 +504,7 @@ namespace CEActClassification.Settings
 
                     if (classRes is SelectionListModelLocatorResult selectionListResult)
                     {
-                        string decisionType;
-                        decisionType = selectionListResult.DecisionStatus switch
+                        string decisionType = selectionListResult.DecisionStatus switch
                         {
                             "AutoMatch" => selectionListResult.Prediction.ProcessKey,
                             "Review" => "__SELECTIONLIST_REVIEW__",
@@ -675,9 +666,9 @@ namespace CEActClassification.Settings
                 return true;
             }
 
-            ClassificationTypeClassifier classObj2 = ClassificationTypeObject as ClassificationTypeClassifier;
+            ClassificationTypeClassifier classifierObj = ClassificationTypeObject as ClassificationTypeClassifier;
 
-            if (classObj2 != null && classObj2.LocatorId == id)
+            if (classifierObj != null && classifierObj.LocatorId == id)
             {
                 return true;
             }
@@ -702,9 +693,9 @@ namespace CEActClassification.Settings
                 return true;
             }
 
-            ClassificationTypeClassifier classObj2 = ClassificationTypeObject as ClassificationTypeClassifier;
+            ClassificationTypeClassifier classifierObj = ClassificationTypeObject as ClassificationTypeClassifier;
 
-            if (classObj2 != null && classObj2.FormatterId == id)
+            if (classifierObj != null && classifierObj.FormatterId == id)
             {
                 return true;
             }
@@ -729,9 +720,9 @@ namespace CEActClassification.Settings
                 return true;
             }
 
-            ClassificationTypeClassifier classObj2 = ClassificationTypeObject as ClassificationTypeClassifier;
+            ClassificationTypeClassifier classifierObj = ClassificationTypeObject as ClassificationTypeClassifier;
 
-            if (classObj2 != null && classObj2.ValidationRuleId == id)
+            if (classifierObj != null && classifierObj.ValidationRuleId == id)
             {
                 return true;
             }
@@ -756,11 +747,11 @@ namespace CEActClassification.Settings
                 classObj.LocatorId = newId;
             }
 
-            ClassificationTypeClassifier classObj2 = ClassificationTypeObject as ClassificationTypeClassifier;
+            ClassificationTypeClassifier classifierObj = ClassificationTypeObject as ClassificationTypeClassifier;
 
-            if (classObj2 != null && classObj2.LocatorId == oldId)
+            if (classifierObj != null && classifierObj.LocatorId == oldId)
             {
-                classObj2.LocatorId = newId;
+                classifierObj.LocatorId = newId;
             }
 
             foreach (var p in Patterns)
@@ -778,11 +769,11 @@ namespace CEActClassification.Settings
                 classObj.FormatterId = newId;
             }
 
-            ClassificationTypeClassifier classObj2 = ClassificationTypeObject as ClassificationTypeClassifier;
+            ClassificationTypeClassifier classifierObj = ClassificationTypeObject as ClassificationTypeClassifier;
 
-            if (classObj2 != null && classObj2.FormatterId == oldId)
+            if (classifierObj != null && classifierObj.FormatterId == oldId)
             {
-                classObj2.FormatterId = newId;
+                classifierObj.FormatterId = newId;
             }
 
             foreach (var p in Patterns)
@@ -800,11 +791,11 @@ namespace CEActClassification.Settings
                 classObj.ValidationRuleId = newId;
             }
 
-            ClassificationTypeClassifier classObj2 = ClassificationTypeObject as ClassificationTypeClassifier;
+            ClassificationTypeClassifier classifierObj = ClassificationTypeObject as ClassificationTypeClassifier;
 
-            if (classObj2 != null && classObj2.ValidationRuleId == oldId)
+            if (classifierObj != null && classifierObj.ValidationRuleId == oldId)
             {
-                classObj2.ValidationRuleId = newId;
+                classifierObj.ValidationRuleId = newId;
             }
 
             foreach (var p in Patterns)
