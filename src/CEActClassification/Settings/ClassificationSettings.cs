@@ -33,14 +33,14 @@ namespace CEActClassification.Settings
         {
             get
             {
-                List<DocumentType> allZones = new List<DocumentType>();
+                List<DocumentType> allDocumentTypes = new List<DocumentType>();
                 foreach (DocumentType documentType in DocumentTypes)
                 {
-                    allZones.Add(documentType);
-                    documentType.GetAllDocumentTypes(allZones);
+                    allDocumentTypes.Add(documentType);
+                    documentType.GetAllDocumentTypes(allDocumentTypes);
                 }
 
-                return allZones;
+                return allDocumentTypes;
             }
         }
 
@@ -48,14 +48,14 @@ namespace CEActClassification.Settings
         {
             get
             {
-                List<KeyValuePair<Guid, string>> docDocTypes = new List<KeyValuePair<Guid, string>>();
+                List<KeyValuePair<Guid, string>> docTypesWithHierarchy = new List<KeyValuePair<Guid, string>>();
                 foreach (DocumentType documentType in DocumentTypes)
                 {
-                    docDocTypes.Add(new KeyValuePair<Guid, string>(documentType.Id, documentType.Name));
-                    documentType.AddAllDocTypesHierarchy(docDocTypes, documentType.Name + " > ");
+                    docTypesWithHierarchy.Add(new KeyValuePair<Guid, string>(documentType.Id, documentType.Name));
+                    documentType.AddAllDocTypesHierarchy(docTypesWithHierarchy, documentType.Name + " > ");
                 }
 
-                return docDocTypes;
+                return docTypesWithHierarchy;
             }
         }
 
@@ -83,9 +83,9 @@ namespace CEActClassification.Settings
             xnMain.AppendChild(xnDocumentTypes);
 
             XmlElement xnPatterns = xml.CreateElement("Patterns");
-            foreach (ClassificationPattern com in Patterns)
+            foreach (ClassificationPattern pattern in Patterns)
             {
-                xnPatterns.AppendChild(com.SaveToXml(xml));
+                xnPatterns.AppendChild(pattern.SaveToXml(xml));
             }
             xnMain.AppendChild(xnPatterns);
 

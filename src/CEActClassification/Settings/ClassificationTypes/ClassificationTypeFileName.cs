@@ -43,7 +43,7 @@ namespace CEActClassification.Settings
 
             try
             {
-                Regex regex = new Regex(Pattern);
+                new Regex(Pattern);
             }
             catch (Exception ex)
             {

@@ -45,7 +45,7 @@ namespace CEActClassification.Settings
             }
         }
 
-        public override List<CECommon.Interfaces.ValidateResult> Validate()
+        public override List<ValidateResult> Validate()
         {
             List<ValidateResult> vr = new List<ValidateResult>();
 
